@@ -19,7 +19,6 @@ using System.Windows.Media;
 using System.Windows.Media.Media3D;
 using Ookii.Dialogs.Wpf;
 using Dicom;
-using Dicom.Network;
 using JR.Utils.GUI.Forms;
 using System.Reflection;
 using System.Windows.Input;
@@ -28,7 +27,6 @@ using EvilDICOM.Core;
 using EvilDICOM.Core.Element;
 using EvilDICOM.Core.Enums;
 using EvilDICOM.Core.Interfaces;
-using EvilDICOM.Core.Selection;
 using EvilDICOM.Core.Helpers;
 
 namespace DICOmanizer_MG
