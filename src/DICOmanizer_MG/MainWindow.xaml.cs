@@ -198,7 +198,7 @@ namespace DICOmanizer_MG
                 }
                 if (Directory.Exists(Path.GetDirectoryName(outputfilePath)))
                 {
-                    if (File.Exists(outputfilePath) || !File.Exists(outputfilePath + ".dcm"))
+                    if (!File.Exists(outputfilePath) && !File.Exists(outputfilePath + ".dcm"))
                         File.Move(file, outputfilePath.ToLower().Contains("dcm") ? outputfilePath : outputfilePath + ".dcm");
                     else
                     {
