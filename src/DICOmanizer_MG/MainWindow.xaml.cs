@@ -652,23 +652,23 @@ namespace DICOmanizer_MG
 
 
                     count += 1;
-                    Dicom.DicomFile dosedcm = Dicom.DicomFile.Open(dose);
-                    string refplanSOP = dosedcm.Dataset.GetSequence(DicomTag.ReferencedRTPlanSequence).First().GetString(DicomTag.ReferencedSOPInstanceUID);
-                    await Task.Delay(1);
-                    progressBar.Value = count * 100 / npDose;
-                    bool foundplan = false;
-                    foreach (string plan in toAnonymize.Where(x => DumpSingleDicomTag(x, "0008,0060") == "RTPLAN"))
-                    {
-                        DICOMObject plandcm = DICOMObject.Read(plan);
-                        string planSOP = plandcm.FindFirst("00080018").DData.ToString();
-                        if (refplanSOP == planSOP)
-                        {
-                            foundplan = true;
-                            break;
-                        }
-                    }
                     try
                     {
+                        Dicom.DicomFile dosedcm = Dicom.DicomFile.Open(dose);
+                        string refplanSOP = dosedcm.Dataset.GetSequence(DicomTag.ReferencedRTPlanSequence).First().GetString(DicomTag.ReferencedSOPInstanceUID);
+                        await Task.Delay(1);
+                        progressBar.Value = count * 100 / npDose;
+                        bool foundplan = false;
+                        foreach (string plan in toAnonymize.Where(x => DumpSingleDicomTag(x, "0008,0060") == "RTPLAN"))
+                        {
+                            DICOMObject plandcm = DICOMObject.Read(plan);
+                            string planSOP = plandcm.FindFirst("00080018").DData.ToString();
+                            if (refplanSOP == planSOP)
+                            {
+                                foundplan = true;
+                                break;
+                            }
+                        }
                         if (!foundplan)
                         {
 
@@ -911,6 +911,7 @@ namespace DICOmanizer_MG
         private void NoOutputCheckBox_Unchecked(object sender, RoutedEventArgs e)
         {
             this.pathOutputTextBlock.Visibility = Visibility.Visible;
+            this.outputFolderPath = this.pathOutputTextBlock.Text;
         }
     }
 }
