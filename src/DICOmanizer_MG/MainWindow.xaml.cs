@@ -662,7 +662,7 @@ namespace DICOmanizer_MG
                         foreach (string plan in toAnonymize.Where(x => DumpSingleDicomTag(x, "0008,0060") == "RTPLAN"))
                         {
                             DICOMObject plandcm = DICOMObject.Read(plan);
-                            string planSOP = plandcm.FindFirst("00080018").DData.ToString();
+                            string planSOP = plandcm.FindFirst(TagHelper.SOPInstanceUID).DData.ToString();
                             if (refplanSOP == planSOP)
                             {
                                 foundplan = true;
@@ -683,7 +683,7 @@ namespace DICOmanizer_MG
                                 string refFrameUID = ssdcm.FindFirst("00200052").DData.ToString();
                                 if (refFrameUID == frameUID)
                                 {
-                                    ssSOP = ssdcm.FindFirst("00080018").DData.ToString();
+                                    ssSOP = ssdcm.FindFirst(TagHelper.SOPInstanceUID).DData.ToString();
                                     foundss = true;
                                     break;
                                 }
@@ -703,7 +703,7 @@ namespace DICOmanizer_MG
                                 File.Copy(this.TemplateLocationTextBox.Text, dummyFullpath);
 
                                 DICOMObject dummydcm = DICOMObject.Read(dummyFullpath);
-                                dummydcm.FindFirst("00080018").DData = refplanSOP;
+                                dummydcm.FindFirst(TagHelper.SOPInstanceUID).DData = refplanSOP;
                                 dummydcm.FindFirst(TagHelper.RTPlanLabel).DData = "Dummy_" + this.DummyCount.Text;
                                 this.DummyCount.Text = (int.Parse(this.DummyCount.Text) + 1).ToString();
                                 dummydcm.FindFirst("00200052").DData = frameUID;
