@@ -414,14 +414,12 @@ namespace DICOmanizer_MG
                             count += 1;
                         }
                     }
-                    var query = peakList.GroupBy(x => x.ToString())
+                    var query = peakList.GroupBy(x => x)
                         .Select(y => new { Element = y.Key, Counter = y.Count() });
 
                     foreach (var x in query)
                     {
-                        string gj = x.Element.ToString();
-                        int en = x.Counter;
-                        this.ShowLogMsg(gj + en);
+                        this.ShowLogMsg(x.Element + x.Counter);
                     }
                     progressBar.Value = 0;
                     ProgressTextBlock.Text = "DICOM-Peak finished - Press Start to begin organize";
@@ -476,14 +474,12 @@ namespace DICOmanizer_MG
                             count += 1;
                         }
                     }
-                    var query = peakList.GroupBy(x => x.ToString())
+                    var query = peakList.GroupBy(x => x)
                         .Select(y => new { Element = y.Key, Counter = y.Count() });
 
                     foreach (var x in query)
                     {
-                        string gj = x.Element.ToString();
-                        int en = x.Counter;
-                        this.ShowLogMsg(gj + en);
+                        this.ShowLogMsg(x.Element + x.Counter);
                     }
                     progressBar.Value = 0;
                     ProgressTextBlock.Text = "DICOM-Peak finished - Press Start to begin organize";
@@ -538,14 +534,12 @@ namespace DICOmanizer_MG
                             count += 1;
                         }
                     }
-                    var query = peakList.GroupBy(x => x.ToString())
+                    var query = peakList.GroupBy(x => x)
                         .Select(y => new { Element = y.Key, Counter = y.Count() });
 
                     foreach (var x in query)
                     {
-                        string gj = x.Element.ToString();
-                        int en = x.Counter;
-                        this.ShowLogMsg(gj + en);
+                        this.ShowLogMsg(x.Element + x.Counter);
                     }
                     progressBar.Value = 0;
                     ProgressTextBlock.Text = "Linac-Peak finished - Press Start to begin Anonymization";
