@@ -104,7 +104,7 @@ namespace DICOmanizer_MG
 
             runButton.IsEnabled = false;
 
-            string dir = @inputFolderPath;
+            string dir = inputFolderPath;
             IEnumerable<string> toAnonymize = Enumerable.Empty<string>();
             if (subDirCheckBox.IsChecked == false)
             {
@@ -373,7 +373,7 @@ namespace DICOmanizer_MG
         {
             if (Directory.Exists(this.inputFolderPath))
             {
-                string dir = @inputFolderPath;
+                string dir = inputFolderPath;
                 IEnumerable<string> toAnonymize = Enumerable.Empty<string>();
                 if (subDirCheckBox.IsChecked == false)
                 {
@@ -388,7 +388,7 @@ namespace DICOmanizer_MG
                 List<string> patList = new List<string>();
                 foreach (string file in toAnonymize)
                 {
-                    patList.Add((DumpSingleDicomTag(file, "0010,0020")));
+                    patList.Add(DumpSingleDicomTag(file, "0010,0020"));
                 }
                 patList = patList.Distinct().ToList();
                 int np = toAnonymize.Count();
@@ -433,7 +433,7 @@ namespace DICOmanizer_MG
         {
             if (Directory.Exists(this.outputFolderPath))
             {
-                string dir = @outputFolderPath;
+                string dir = outputFolderPath;
                 IEnumerable<string> toAnonymize = Enumerable.Empty<string>();
                 if (subDirCheckBox.IsChecked == false)
                 {
@@ -447,7 +447,7 @@ namespace DICOmanizer_MG
                 List<string> patList = new List<string>();
                 foreach (string file in toAnonymize)
                 {
-                    patList.Add((DumpSingleDicomTag(file, "0010,0020")));
+                    patList.Add(DumpSingleDicomTag(file, "0010,0020"));
                 }
                 patList = patList.Distinct().ToList();
                 int np = toAnonymize.Count();
@@ -493,7 +493,7 @@ namespace DICOmanizer_MG
         {
             if (Directory.Exists(this.inputFolderPath))
             {
-                string dir = @inputFolderPath;
+                string dir = inputFolderPath;
                 IEnumerable<string> toAnonymize = Enumerable.Empty<string>();
                 if (subDirCheckBox.IsChecked == false)
                 {
@@ -507,7 +507,7 @@ namespace DICOmanizer_MG
                 List<string> patList = new List<string>();
                 foreach (string file in toAnonymize)
                 {
-                    patList.Add((DumpSingleDicomTag(file, "0010,0020")));
+                    patList.Add(DumpSingleDicomTag(file, "0010,0020"));
                 }
                 patList = patList.Distinct().ToList();
                 int np = toAnonymize.Count();
@@ -590,7 +590,7 @@ namespace DICOmanizer_MG
                 runButton.IsEnabled = false;
                 int count = 0;
 
-                string dir = @inputFolderPath;
+                string dir = inputFolderPath;
                 IEnumerable<string> toAnonymize = Enumerable.Empty<string>();
                 if (subDirCheckBox.IsChecked == false)
                 {
@@ -701,11 +701,11 @@ namespace DICOmanizer_MG
                                 dummydcm.FindFirst(TagHelper.RTPlanLabel).DData = "Dummy_" + this.DummyCount.Text;
                                 this.DummyCount.Text = (int.Parse(this.DummyCount.Text) + 1).ToString();
                                 dummydcm.FindFirst("00200052").DData = frameUID;
-                                if ((dummydcm.FindFirst("300A0013") is AbstractElement<string>))
+                                if (dummydcm.FindFirst("300A0013") is AbstractElement<string>)
                                 {
                                     dummydcm.FindFirst("300A0013").DData = doseSOP;
                                 }
-                                if ((dummydcm.FindFirst("300A0016") is AbstractElement<string>))
+                                if (dummydcm.FindFirst("300A0016") is AbstractElement<string>)
                                 {
                                     dummydcm.FindFirst("300A0016").DData = "PTV";
                                 }
@@ -727,7 +727,7 @@ namespace DICOmanizer_MG
 
                                 DICOMObject O = new DICOMObject();
                                 O.Add(new UniqueIdentifier(TagHelper.ReferencedSOPClassUID, "1.2.840.10008.5.1.4.1.1.481.3"));
-                                O.Add(new UniqueIdentifier(TagHelper.ReferencedSOPInstanceUID, ssSOP.ToString()));
+                                O.Add(new UniqueIdentifier(TagHelper.ReferencedSOPInstanceUID, ssSOP));
                                 S.Add(O);
 
                                 Sequence.SetData(S.ToArray());
@@ -876,7 +876,7 @@ namespace DICOmanizer_MG
 
         private void DevButton_Click(object sender, RoutedEventArgs e)
         {
-            string dir = @inputFolderPath;
+            string dir = inputFolderPath;
             IEnumerable<string> toAnonymize = Enumerable.Empty<string>();
             if (subDirCheckBox.IsChecked == false)
             {
